@@ -1,0 +1,7 @@
+namespace NetduinoHappyHour
+{
+    public interface IConstructors
+    {
+        string[] GetConstructors();
+    }
+}

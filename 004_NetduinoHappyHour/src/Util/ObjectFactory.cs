@@ -1,0 +1,67 @@
+using System;
+using Microsoft.SPOT;
+using NetduinoHappyHour.Hardware;
+using System.Reflection;
+
+namespace NetduinoHappyHour.Util
+{
+    public class ObjectFactory 
+    {
+        public object CreateObjectByNameAndParam(string ObjectDescription)
+        {
+            string ClassName = null;
+            string ParameterString = null;
+            Type clazz = null;
+            Type[] typeArgListasSection = null;
+            string[] parameterListasSection = null;
+            int ParenthesesPosition = -1;
+            ConstructorInfo cons = null;
+            object ret = null;
+
+            // get rid of parantheses and blanks
+            ObjectDescription = ObjectDescription.TrimEnd(new char[] { '(', ' ', ')' });
+            ParenthesesPosition = ObjectDescription.IndexOf('(');
+            if (ParenthesesPosition > -1)
+            {
+                ClassName = ObjectDescription.Substring(0, ParenthesesPosition);
+                ParameterString = ObjectDescription.Substring(ParenthesesPosition + 1);
+                parameterListasSection = ParameterString.Split(new char[] { ',' });
+
+                // this works if all parameter are converted to string in the gui and can be converted into the type fittin ...
+                typeArgListasSection = new Type[parameterListasSection.Length];
+                for (int i = 0; i < parameterListasSection.Length; i++)
+                {
+                    typeArgListasSection[i] = parameterListasSection[i].GetType();
+                }
+            }
+            else
+            {
+                ClassName = ObjectDescription;
+                typeArgListasSection = new Type[0];
+            }
+            clazz = Type.GetType(ClassName);
+
+            if (clazz == null) 
+            {
+                //class is located in Netduino Hardware 
+               Assembly asm = Assembly.GetExecutingAssembly();
+               foreach (Type typ in asm.GetTypes()) 
+                {
+                   if (typ.Name.Equals(ClassName)) {
+                       clazz = typ;
+                       break;
+                   }
+                }
+            }
+
+
+            if (clazz == null) { return null; }
+            cons = clazz.GetConstructor(typeArgListasSection);
+            if (cons != null) {
+                ret = cons.Invoke(parameterListasSection);
+            }
+            return ret;
+        }
+
+    }
+}
