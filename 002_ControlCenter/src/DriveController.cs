@@ -7,7 +7,6 @@ using System.Configuration;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using NetduinoRobot.Common.Filter;
 
 namespace ControlCenter
 {
@@ -72,7 +71,7 @@ namespace ControlCenter
             }
             Reader = null;
             try {
-                Reader = new DeviceReader(NetduinoRobot.Common.Filter.FilterType.Accumulating);
+                Reader = new DeviceReader(NetduinoRobot.Common.Filter.FilterType.Linear);
             } catch(Exception) {
                 log4net.ILog logger = log4net.LogManager.GetLogger("Error");
                 logger.Info("No Sensors found");

@@ -19,14 +19,14 @@ namespace NetduinoHappyHour.Behaviour
             {
                 objDistanceL = sensorL.GetDistance();
                 objDistanceR = sensorR.GetDistance();
-                if ((objDistanceL != 1.0d && objDistanceL < 8.0d)
-                || (objDistanceR != 1.0d && objDistanceR < 8.0d))
+                if ((objDistanceL != -1.0d && objDistanceL < 8.0d)
+                || (objDistanceR != -1.0d && objDistanceR < 8.0d))
                 {
                     (new DisplayMessage("L: " + objDistanceL + " R: " + objDistanceR)).Execute();
                     continueDriving = false;
                 }
-                else if ((objDistanceL != 1.0d && objDistanceL < 16.0d)
-                || (objDistanceR != 1.0d && objDistanceR < 16.0d))
+                else if ((objDistanceL != -1.0d && objDistanceL < 16.0d)
+                || (objDistanceR != -1.0d && objDistanceR < 16.0d))
                 {
                     (new DisplayMessage("L: " + objDistanceL + " R: " + objDistanceR)).Execute();
                     gw.ExecuteDriveCommand(GetEvasionManeuver(objDistanceL, objDistanceR));
