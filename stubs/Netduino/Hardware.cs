@@ -21,7 +21,6 @@ namespace Microsoft.SPOT.Hardware
         public enum ResistorMode
         {
             Disabled,
-            PullDown,
             PullUp
         }
 
@@ -89,23 +88,15 @@ namespace Microsoft.SPOT.Hardware
     {
         public class Configuration
         {
-            public readonly ushort Address;
-            public readonly int ClockRateKhz;
-
             public Configuration(ushort address, int clockRateKhz)
             {
-                Address = address;
-                ClockRateKhz = clockRateKhz;
             }
         }
 
         public class I2CTransaction
         {
-            public readonly byte[] Buffer;
-
-            internal I2CTransaction(byte[] buffer)
+            internal I2CTransaction()
             {
-                Buffer = buffer;
             }
         }
 
@@ -115,12 +106,12 @@ namespace Microsoft.SPOT.Hardware
 
         public static I2CTransaction CreateWriteTransaction(byte[] buffer)
         {
-            return new I2CTransaction(buffer);
+            return new I2CTransaction();
         }
 
         public static I2CTransaction CreateReadTransaction(byte[] buffer)
         {
-            return new I2CTransaction(buffer);
+            return new I2CTransaction();
         }
 
         public int Execute(I2CTransaction[] xActions, int timeout)
