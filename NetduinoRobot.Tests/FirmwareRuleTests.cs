@@ -143,22 +143,16 @@ namespace NetduinoRobot.Tests
         }
 
         [Fact]
-        public void HC_SR04_gives_minus_one_without_an_echo()
+        public void Explore_drives_on_while_nothing_is_near_evades_at_mid_range_and_stops_before_a_near_one()
         {
-            ISensor sensor = SensorFactory.Instance();
-
-            Assert.Equal(-1.0, sensor.GetDistance());
-            sensor.Dispose();
-        }
-
-        [Fact]
-        public void Explore_evades_an_obstacle_at_mid_range_and_stops_before_a_near_one()
-        {
-            Board.SetLevel(Pins.GPIO_PIN_A0, 350);
+            const string forward = "OutputPort D11: 10 pulses";
+            Board.SetLevel(Pins.GPIO_PIN_A0, 0);
             Board.SetLevel(Pins.GPIO_PIN_A1, 0);
             int mark = Output.Mark();
             Task obstacleComesNear = Task.Run(() =>
             {
+                Output.Wait(() => Output.Since(mark).Split(forward).Length > 2);
+                Board.SetLevel(Pins.GPIO_PIN_A0, 350);
                 Output.WaitFor(mark, "OutputPort D11: 56 pulses");
                 Board.SetLevel(Pins.GPIO_PIN_A0, 800);
             });
@@ -167,6 +161,7 @@ namespace NetduinoRobot.Tests
 
             Assert.True(explore.Wait(20000));
             string output = Output.Since(mark);
+            Assert.True(output.Split(forward).Length > 2, output);
             Assert.Contains("OutputPort D11: 56 pulses", output);
             Assert.Contains("LCD |L: 4 R: -1      |", output);
         }

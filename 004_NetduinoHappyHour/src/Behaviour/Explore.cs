@@ -33,6 +33,7 @@ namespace NetduinoHappyHour.Behaviour
                 }
                 else
                 {
+                    DriveForward.Reset();
                     gw.ExecuteDriveCommand(DriveForward);
                 }
             }
