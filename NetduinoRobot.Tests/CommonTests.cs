@@ -34,6 +34,10 @@ namespace NetduinoRobot.Tests
             _sideA.WriteXmlCommand("DisplayMessage(Hello,World)");
 
             Assert.Equal("DisplayMessage(Hello,World)", _sideB.ReadXmlCommand());
+
+            // The length counts bytes, so a character that takes two bytes is read whole.
+            _sideA.WriteXmlCommand("DisplayMessage(Gr\u00fc\u00dfe,Welt)");
+            Assert.Equal("DisplayMessage(Gr\u00fc\u00dfe,Welt)", _sideB.ReadXmlCommand());
         }
 
         [Fact]

@@ -55,10 +55,10 @@ namespace NetduinoRobot.Common
         public string CreateEnvelope(string command)
         {
             StringBuilder sb = new StringBuilder();
-            // The total counts the whole envelope: 15 for the start tag, 6 for the end tag, plus
-            // the command. For example, "AB" gives 2 + 15 + 6 = 23, and the result is "<cmd
-            // len=00023>AB</cmd>".
-            int bytesTotal = command.Length + StartTagLength + EndTagLength;
+            // The total counts the whole envelope in bytes: 15 for the start tag, 6 for the end tag,
+            // plus the command's UTF-8 bytes. For example, "AB" gives 2 + 15 + 6 = 23, and the
+            // result is "<cmd len=00023>AB</cmd>".
+            int bytesTotal = Encoding.UTF8.GetBytes(command).Length + StartTagLength + EndTagLength;
             sb.Append(StartTagPrefix);
             // These checks pad the length to the five digits the reader expects. 23 passes all
             // three checks and becomes "00023". The smallest possible total is 21, so a value
