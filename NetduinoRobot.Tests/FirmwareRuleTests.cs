@@ -27,6 +27,16 @@ namespace NetduinoRobot.Tests
             DriveCommand.NextStep L = DriveCommand.NextStep.Left, B = DriveCommand.NextStep.Both;
             Assert.Equal(new[] { L, L, B, L, L, B }, steps);
             Assert.Equal(2, command.StepsAlreadyRanR);
+
+            // Five steps against three: the slower wheel still makes just its three.
+            command = new DriveCommand(5, 3, 1);
+            steps.Clear();
+            while (command.NextStepAllowed())
+            {
+                steps.Add(command.GetStepToExecute());
+            }
+            Assert.Equal(new[] { L, B, L, B, B }, steps);
+            Assert.Equal(3, command.StepsAlreadyRanR);
         }
 
         [Fact]
@@ -111,8 +121,19 @@ namespace NetduinoRobot.Tests
             SystemStatus.Instance().AddMessage("newest message");
 
             string status = SystemStatus.Instance().GetMessage();
-            Assert.Equal(3990 - 14 + 16, status.Length);
+            Assert.Equal(3991 - 15 + 15, status.Length);
             Assert.EndsWith("a\nnewest message\n", status);
+
+            // Each later message drops as much as it adds, line break included.
+            for (int i = 0; i < 100; i++)
+            {
+                SystemStatus.Instance().AddMessage("newest message");
+            }
+            Assert.Equal(3991, SystemStatus.Instance().GetMessage().Length);
+
+            // A message longer than the log replaces it whole.
+            SystemStatus.Instance().AddMessage(new string('b', 5000));
+            Assert.Equal(new string('b', 5000) + "\n", SystemStatus.Instance().GetMessage());
             SystemStatus.Instance().Clear();
         }
 
@@ -121,9 +142,9 @@ namespace NetduinoRobot.Tests
         {
             int mark = Output.Mark();
 
-            new DisplayMessage("abcdefghijklmnopqrst").Execute();
+            new DisplayMessage("abcdefghijklmnopqrstuvwxyz0123456789").Execute();
 
-            Assert.Contains("LCD |abcdefghijklmn..|\nLCD |efghijklmnopqrst|", Output.Since(mark));
+            Assert.Contains("LCD |abcdefghijklmnop|\nLCD |qrstuvwxyz0123..|", Output.Since(mark));
         }
     }
 

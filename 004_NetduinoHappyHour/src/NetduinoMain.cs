@@ -45,6 +45,11 @@ namespace NetduinoHappyHour
                 try
                 {
                     gw.BlinkShort();
+                    // A behaviour that failed to start is started again on each pass.
+                    if (executable == null)
+                    {
+                        executable = new NetduinoHappyHour.Behaviour.Interactive();
+                    }
                     executable.Execute();
                 }
                 catch (Exception e)

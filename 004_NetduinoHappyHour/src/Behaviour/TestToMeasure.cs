@@ -74,7 +74,7 @@ namespace NetduinoHappyHour.Behaviour
                 }
             }
             if (all == 1) { return  ReadCommandLine(port); };
-            theString = new string(System.Text.Encoding.UTF8.GetChars(IOBuffer));
+            theString = new string(System.Text.Encoding.UTF8.GetChars(IOBuffer, 0, all));
             return theString.Trim(trimChars);
         }
 
@@ -114,7 +114,7 @@ namespace NetduinoHappyHour.Behaviour
             theString = ReadCommandLine(port);
             endTimeMs = DateTime.Now.Ticks;
             long cmr = endTimeMs - startTimeMs;
-
+            port.Close();
         }
 
         private string ReadLineNew(SerialPort port)
@@ -124,12 +124,12 @@ namespace NetduinoHappyHour.Behaviour
 
             port.Read(IOBuffer, i, 1);
 
-            while ((IOBuffer[i] != 10) && (IOBuffer[i] != 13) && port.BytesToRead > 0)
+            while ((IOBuffer[i] != 10) && (IOBuffer[i] != 13))
             {
                 ++i; IOBuffer[i] = (byte)port.ReadByte();
             }
             if (i == 0) { return ReadLineNew(port); };
-            return new string(System.Text.Encoding.UTF8.GetChars(IOBuffer));
+            return new string(System.Text.Encoding.UTF8.GetChars(IOBuffer, 0, i));
         }
 
         private string ReadLine(SerialPort port)

@@ -19,22 +19,23 @@ namespace NetduinoHappyHour.Hardware
         public string TextLine2 { get; set; }
 
         /// <summary>
-        /// A null or overlong single line is not passed on: the chained constructor has already
-        /// stored the raw line1.
+        /// A null single line shows "NoMessage", and a line longer than the display goes on over
+        /// the second line.
         /// </summary>
         public DisplayMessage(string line1)
             : this(line1, "")
         {
             if (line1 == null)
             {
-                line1 = "NoMessage";
+                TextLine1 = line1 = "NoMessage";
             }
 
-            // With a 20-character line1, TextLine2 gets the last 16 characters, while Execute
-            // shortens TextLine1 to its first 14 plus "..".
+            // With a 20-character line1, TextLine1 gets the first 16 characters and TextLine2 the
+            // last 4; Execute shortens a still longer TextLine2 to its first 14 plus "..".
             if (line1.Length > COLUMN_SIZE)
             {
-                TextLine2 = line1.Substring(line1.Length - COLUMN_SIZE);
+                TextLine1 = line1.Substring(0, COLUMN_SIZE);
+                TextLine2 = line1.Substring(COLUMN_SIZE);
             }
         }
 
@@ -76,23 +77,24 @@ namespace NetduinoHappyHour.Hardware
                 }
                 catch (Exception ex)
                 {
-                    // On any failure the pins for the configured type are released and the display
-                    // is switched off for good, so later messages are silently dropped.
+                    // On any failure the pins this display holds for the configured type are
+                    // released and the display is switched off for good, so later messages are
+                    // silently dropped.
                     SystemStatus.Instance().AddMessage("Error initializing Display, set Display.None" + ex);
                     if (SystemConfig.Instance().DisplayType == SystemConfig.Display.I2C)
                     {
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_A4);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_A5);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_A4, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_A5, GetType().Name);
                     }
 
                     if (SystemConfig.Instance().DisplayType == SystemConfig.Display.Parallel)
                     {
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D4);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D5);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D6);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D7);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D8);
-                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D9);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D4, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D5, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D6, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D7, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D8, GetType().Name);
+                        SystemConfig.Instance().DeregisterPin(Pins.GPIO_PIN_D9, GetType().Name);
                     }
                     SystemConfig.Instance().DisplayType = SystemConfig.Display.None;
                 }

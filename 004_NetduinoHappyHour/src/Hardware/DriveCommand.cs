@@ -147,7 +147,6 @@ namespace NetduinoHappyHour.Hardware
 
         public DriveCommand.NextStep GetStepToExecute()
         {
-            int duty = 1;
             DriveCommand.NextStep ret = DriveCommand.NextStep.Both;
             // sync right left
             if (StepsToRunL == StepsToRunR)
@@ -169,12 +168,11 @@ namespace NetduinoHappyHour.Hardware
                 StepsAlreadyRanL++;
                 ret = DriveCommand.NextStep.Left;
             }
-            // left is faster
+            // left is faster: right steps each time left has made its share of one right step
             else if (StepsToRunL > StepsToRunR)
             {
-                duty = (int)StepsToRunL / (int)StepsToRunR;
                 StepsAlreadyRanL++;
-                if (StepsAlreadyRanL % duty == 0)
+                if (StepsAlreadyRanL * StepsToRunR >= (StepsAlreadyRanR + 1) * StepsToRunL)
                 {
                     StepsAlreadyRanR++;
                     ret = DriveCommand.NextStep.Both;
@@ -184,12 +182,11 @@ namespace NetduinoHappyHour.Hardware
                     ret = DriveCommand.NextStep.Left;
                 }
             }
-            // right is faster
+            // right is faster: left steps each time right has made its share of one left step
             else if (StepsToRunR > StepsToRunL)
             {
-                duty = (int)StepsToRunR / (int)StepsToRunL;
                 StepsAlreadyRanR++;
-                if (StepsAlreadyRanR % duty == 0)
+                if (StepsAlreadyRanR * StepsToRunL >= (StepsAlreadyRanL + 1) * StepsToRunR)
                 {
                     StepsAlreadyRanL++;
                     ret = DriveCommand.NextStep.Both;

@@ -44,7 +44,15 @@ namespace NetduinoHappyHour.Hardware
             bt1 = new InputPort(Pins.ONBOARD_SW1, false, Port.ResistorMode.PullUp);
             if (waitPin != Pins.ONBOARD_SW1)
             {
-                bt2 = new InputPort(waitPin, false, Port.ResistorMode.PullUp);
+                try
+                {
+                    bt2 = new InputPort(waitPin, false, Port.ResistorMode.PullUp);
+                }
+                catch
+                {
+                    bt1.Dispose();
+                    throw;
+                }
             }
 
             while (true)

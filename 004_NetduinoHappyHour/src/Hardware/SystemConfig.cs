@@ -98,6 +98,17 @@ namespace NetduinoHappyHour.Hardware
             _pinTable.Remove(pin);
         }
 
+        /// <summary>
+        /// Removes the pin only while it is registered by registrator.
+        /// </summary>
+        public void DeregisterPin(Cpu.Pin pin, string registrator)
+        {
+            if (registrator.Equals(_pinTable[pin]))
+            {
+                _pinTable.Remove(pin);
+            }
+        }
+
         public bool IsPinRegistered(Cpu.Pin pin)
         {
             return _pinTable.Contains(pin);

@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 namespace NetduinoHappyHour.Util
@@ -19,12 +20,11 @@ namespace NetduinoHappyHour.Util
 
         public void AddMessage(string Message)
         {
-            // Drops as many leading characters as the new message is long. The line break
-            // AppendLine adds is not counted, and a message longer than the log would make Remove
-            // fail.
-            if ((_builder.Length + Message.Length) > _maxMessageSize)
+            // Drops as many leading characters as the new message and the line break AppendLine
+            // adds take, or the whole log when the message is longer than it.
+            if ((_builder.Length + Message.Length + Environment.NewLine.Length) > _maxMessageSize)
             {
-                _builder.Remove(0, Message.Length);
+                _builder.Remove(0, Math.Min(_builder.Length, Message.Length + Environment.NewLine.Length));
             }
 
             _builder.AppendLine(Message);
