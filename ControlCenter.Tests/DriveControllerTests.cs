@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using ControlCenter.Communication;
@@ -55,6 +58,19 @@ namespace ControlCenter.Tests
                 commands.Add(_robot.ReadXmlCommand());
             }
             return commands;
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>
+        /// Where a link, such as one of this process's open files in /proc/self/fd, points.
+        /// </summary>
+        private static string LinkTarget(string path)
+        {
+            byte[] buffer = new byte[256];
+            int length = readlink(path, buffer, buffer.Length);
+            return length < 0 ? null : Encoding.ASCII.GetString(buffer, 0, length);
         }
 
         private List<string> Tilt(string angles, int readings)
@@ -122,10 +138,25 @@ namespace ControlCenter.Tests
                 Tilt("0 -12 0", 1));
             Assert.Equal(UPDATE + "StepDurationLeft;23;int#StepDurationRight;23;int)", Tilt("0 -12 0", 3)[2]);
             Assert.Empty(Tilt("0 -12 0", 1));
-            Assert.Equal(UPDATE + "IsPaused;true;bool)", Tilt("0 0 0", 4)[3]);
 
             _controller.StopDrive();
             Assert.Equal(new[] { UPDATE + "IsValid;false;bool)" }, Received());
+            // Started again while still tilted, the new drive command is unpaused at once.
+            Assert.Equal(new[] { "NetduinoHappyHour.Hardware.DriveCommandDualAsync(1000)", UPDATE + "IsPaused;true;bool)",
+                UPDATE + "IsPaused;false;bool#StepDurationLeft;23;int#StepDurationRight;23;int)" }, Tilt("0 -12 0", 1));
+            Assert.Equal(UPDATE + "IsPaused;true;bool)", Tilt("0 0 0", 4)[3]);
+        }
+
+        [Fact]
+        public void Close_sends_IsValid_false_and_releases_the_port()
+        {
+            string pty = LinkTarget(_link.EndA);
+            Assert.Contains(pty, Directory.GetFileSystemEntries("/proc/self/fd").Select(LinkTarget));
+
+            _controller.Close();
+
+            Assert.Equal(new[] { UPDATE + "IsValid;false;bool)" }, Received());
+            Assert.DoesNotContain(pty, Directory.GetFileSystemEntries("/proc/self/fd").Select(LinkTarget));
         }
 
         [Fact]

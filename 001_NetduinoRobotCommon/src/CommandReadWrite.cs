@@ -130,6 +130,14 @@ namespace NetduinoRobot.Common
             _serialPortWraper.Write(cmd);
         }
 
+        /// <summary>
+        /// Closes the underlying serial port; a later read or write opens it again.
+        /// </summary>
+        public void Close()
+        {
+            _serialPortWraper.Close();
+        }
+
 
 
 

@@ -396,9 +396,9 @@ namespace ControlCenter
                 durR = 0;
             }
 
-            // A zero duration means stop: only a pause change is sent, and the remembered speeds
-            // are set to zero so the next movement is seen as a change.
-            if (durL == 0 || durR == 0)
+            // The dead zone means stop: only a pause change is sent, and the remembered speeds are
+            // set to zero so the next movement is seen as a change.
+            if (Math.Abs(tiltingAngleY) < MINIMUM_TILT_ANGLE && Math.Abs(tiltingAngleX) < MINIMUM_TILT_ANGLE)
             {
                 AddNotNullElement(driveBy, _driveState.GetPause(durL, durR));
                 _driveState.GetSpeedLeft(0);
@@ -445,17 +445,21 @@ namespace ControlCenter
 
         /// <summary>
         /// Marks the running command invalid and makes the next tilt reading send the init sequence
-        /// again.
+        /// again, from a drive state that has sent no speeds yet.
         /// </summary>
         public void StopDrive()
         {
             this.SendRemoteCommand(DriveController.UPDATE_COMMAND + DriveController.UPDATE_VALID_FALSE + DriveController.CLOSING_BRACE);
-            _driveState.Initialized = false;
+            _driveState = new DriveState();
         }
 
         public void Close()
         {
             this.StopDrive();
+            if (this._commandReadWrite != null)
+            {
+                this._commandReadWrite.Close();
+            }
             DriveController._remoteController = null;
         }
 
