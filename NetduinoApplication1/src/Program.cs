@@ -10,8 +10,8 @@ namespace NetduinoApplication1
         {
             SerialPort port = new SerialPort("COM1", 9600);
             port.Open();
-            bool d = port.CanWrite;
-            string rlist = "";
+            bool canWrite = port.CanWrite;
+            string reply = "";
 
             byte[] messageBytes = Encoding.UTF8.GetBytes("AT");
             port.Write(messageBytes, 0, messageBytes.Length);
@@ -19,12 +19,12 @@ namespace NetduinoApplication1
             byte[] checkok = new byte[2];
             // Read may return fewer than two bytes; only the first byte is kept.
             port.Read(checkok,0,2);
-            rlist += (char)checkok[0];
+            reply += (char)checkok[0];
 
             messageBytes = Encoding.UTF8.GetBytes("AT+BAUD8");
             port.Write(messageBytes, 0, messageBytes.Length);
             port.Flush();
-            rlist=ReadLine(port);
+            reply=ReadLine(port);
 
             port.Close();
 

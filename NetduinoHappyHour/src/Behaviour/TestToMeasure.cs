@@ -42,10 +42,10 @@ namespace NetduinoHappyHour.Behaviour
 
             while (true)
             {
-                long startTimeMs = DateTime.Now.Ticks;
+                long startTicks = DateTime.Now.Ticks;
                 theString = ReadCommandLine(port);
-                long endTimeMs = DateTime.Now.Ticks;
-                long ttk = endTimeMs - startTimeMs;
+                long endTicks = DateTime.Now.Ticks;
+                long readCommandLineTicks = endTicks - startTicks;
             }
 
         }
@@ -91,29 +91,29 @@ namespace NetduinoHappyHour.Behaviour
             theString = ReadLine(port);
 
 
-            long startTimeMs = DateTime.Now.Ticks;
+            long startTicks = DateTime.Now.Ticks;
 
             port.Read(IOBuffer, 0, IOBuffer.Length);
             theString = new string(System.Text.Encoding.UTF8.GetChars(IOBuffer));
 
-            long endTimeMs = DateTime.Now.Ticks;
-            long te = endTimeMs - startTimeMs;
+            long endTicks = DateTime.Now.Ticks;
+            long readTicks = endTicks - startTicks;
 
-            startTimeMs = DateTime.Now.Ticks;
+            startTicks = DateTime.Now.Ticks;
 
             theString = ReadLine(port);
-            endTimeMs = DateTime.Now.Ticks;
-            long tr = endTimeMs - startTimeMs;
+            endTicks = DateTime.Now.Ticks;
+            long readLineTicks = endTicks - startTicks;
 
-            startTimeMs = DateTime.Now.Ticks;
+            startTicks = DateTime.Now.Ticks;
             theString = ReadLineNew(port);
-            endTimeMs = DateTime.Now.Ticks;
-            long rLN = endTimeMs - startTimeMs;
+            endTicks = DateTime.Now.Ticks;
+            long readLineNewTicks = endTicks - startTicks;
 
-            startTimeMs = DateTime.Now.Ticks;
+            startTicks = DateTime.Now.Ticks;
             theString = ReadCommandLine(port);
-            endTimeMs = DateTime.Now.Ticks;
-            long cmr = endTimeMs - startTimeMs;
+            endTicks = DateTime.Now.Ticks;
+            long readCommandLineTicks = endTicks - startTicks;
             port.Close();
         }
 
@@ -160,7 +160,7 @@ namespace NetduinoHappyHour.Behaviour
             SerialPort port = new SerialPort("COM1", COM_SPEED);
             port.Open();
 
-            bool blubb = port.CanWrite;
+            bool canWrite = port.CanWrite;
             //TXD
             OutBuffer = System.Text.Encoding.UTF8.GetBytes("ATL?");
             port.Write(OutBuffer, 0, OutBuffer.Length);

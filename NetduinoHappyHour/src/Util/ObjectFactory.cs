@@ -12,8 +12,8 @@ namespace NetduinoHappyHour.Util
             string ClassName = null;
             string ParameterString = null;
             Type clazz = null;
-            Type[] typeArgListasSection = null;
-            string[] parameterListasSection = null;
+            Type[] parameterTypes = null;
+            string[] parameters = null;
             int ParenthesesPosition = -1;
             ConstructorInfo cons = null;
             object ret = null;
@@ -25,19 +25,19 @@ namespace NetduinoHappyHour.Util
             {
                 ClassName = ObjectDescription.Substring(0, ParenthesesPosition);
                 ParameterString = ObjectDescription.Substring(ParenthesesPosition + 1);
-                parameterListasSection = ParameterString.Split(new char[] { ',' });
+                parameters = ParameterString.Split(new char[] { ',' });
 
                 // this works if all parameter are converted to string in the gui and can be converted into the type fittin ...
-                typeArgListasSection = new Type[parameterListasSection.Length];
-                for (int i = 0; i < parameterListasSection.Length; i++)
+                parameterTypes = new Type[parameters.Length];
+                for (int i = 0; i < parameters.Length; i++)
                 {
-                    typeArgListasSection[i] = parameterListasSection[i].GetType();
+                    parameterTypes[i] = parameters[i].GetType();
                 }
             }
             else
             {
                 ClassName = ObjectDescription;
-                typeArgListasSection = new Type[0];
+                parameterTypes = new Type[0];
             }
             clazz = Type.GetType(ClassName);
 
@@ -56,9 +56,9 @@ namespace NetduinoHappyHour.Util
 
 
             if (clazz == null) { return null; }
-            cons = clazz.GetConstructor(typeArgListasSection);
+            cons = clazz.GetConstructor(parameterTypes);
             if (cons != null) {
-                ret = cons.Invoke(parameterListasSection);
+                ret = cons.Invoke(parameters);
             }
             return ret;
         }

@@ -39,9 +39,9 @@ namespace NetduinoHappyHour.Util
             var builder = new StringBuilder();
             var config = SystemConfig.Instance();
             Type type = config.GetType();
-            var methodeInfo = type.GetMethods();
+            var methodInfos = type.GetMethods();
             
-            foreach (var methodInfo in methodeInfo)
+            foreach (var methodInfo in methodInfos)
             {
                 // Substring(0, 4) assumes every method name has at least four characters. A
                 // shorter public method name would throw here.

@@ -41,11 +41,11 @@ namespace NetduinoHappyHour.Util
                     object[] parameter = new object[1];
                     foreach (string s in _manyPropertiesToUpdate)
                     {
-                        string[] VTP = s.Split(SINGLE_VALUE);
-                        if (VTP != null && VTP.Length == 3)
+                        string[] propertyValueType = s.Split(SINGLE_VALUE);
+                        if (propertyValueType != null && propertyValueType.Length == 3)
                         {
-                            parameter[0] = CreateInstanceFromString(VTP[1], VTP[2]);
-                            UpdateProperty(ObjectToUpdate, VTP[0], parameter);
+                            parameter[0] = CreateInstanceFromString(propertyValueType[1], propertyValueType[2]);
+                            UpdateProperty(ObjectToUpdate, propertyValueType[0], parameter);
                         }
                         else           
                         {
