@@ -194,7 +194,7 @@ namespace ControlCenter
                     }
                     else
                     {
-                        result = result + "StepDurationRight;" + speed + ";int";
+                        result = "StepDurationRight;" + speed + ";int";
                     }
                     _speedRight = speed;
                 }
@@ -434,7 +434,7 @@ namespace ControlCenter
                 foreach (String updateItem in driveBy)
                 {
                     command.Append(updateItem);
-                    command.Append('#');
+                    command.Append(CommandHelper.ParameterSeparatorMultiValue);
                 }
                 // Drops the trailing '#' left by the loop.
                 command.Remove(command.Length - 1, 1);

@@ -60,8 +60,7 @@ namespace NetduinoHappyHour.Hardware
 
         public string[] GetConstructors()
         {            
-            string[] ssa = { "()", "(int stepsL, int stepsR, int stepDuration)" };
-            return ssa;
+            return new string[] { "()", "(int stepsL, int stepsR, int stepDuration)" };
         }
 
         public void Execute()
@@ -77,7 +76,7 @@ namespace NetduinoHappyHour.Hardware
             OutputPort ClockRight = new OutputPort(SystemConfig.Instance().StepperClockRight, LOW);
             OutputPort DirectionRight = new OutputPort(SystemConfig.Instance().StepperDirectionRight, DirectionForwardR);
 
-            int Delay = (int)(this.StepDuration / 2);
+            int Delay = this.StepDuration / 2;
             int DelayReminder = this.StepDuration % 2;
             if (StepperSleep.IsSleepMode)
             {
